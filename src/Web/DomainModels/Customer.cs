@@ -34,7 +34,7 @@ namespace RadControlsSilverlightApplication1.Web.DomainModels
             }
             /// <summary>
             /// Accepts forms like "1-555-123-4567", "(555) 123 4567" or "5551234567"; the area code
-            /// and the three-digit group after it cannot start with 0 or 1.
+            /// cannot start with 0 or 1, the three-digit group after it can.
             /// </summary>
             private string _phoneNumber1;
             [DataMember()]

@@ -67,7 +67,7 @@ namespace System.Windows.Ria.Services
             }
             catch (Exception error)
             {
-                context.Response.StatusCode = 500;
+                context.Response.StatusCode = (int)HttpStatusCode.InternalServerError;
                 new DataContractSerializer(typeof(DomainServiceFault)).WriteObject(context.Response.OutputStream, new DomainServiceFault { ErrorMessage = error.Message });
             }
             context.Response.Close();
